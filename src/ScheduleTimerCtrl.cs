@@ -901,13 +901,12 @@ namespace TimerStructs
         }
 
         /// <summary>
-        /// Returns the folder of the executing assembly, which is everything before the last
-        /// backslash in CodeBase.
+        /// Returns the folder of the executing assembly, from its Location: CodeBase can be a
+        /// file:/// URI with no backslash in it.
         /// </summary>
         public static string GetAppPath()
         {
-            string s = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            s = s.Substring(0, s.LastIndexOf("\\"));
+            string s = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             return s;
         }
 

@@ -20,10 +20,9 @@ namespace TimerStructs
         {
             get
             {
-                string s = Assembly.GetExecutingAssembly().GetName().CodeBase;
-                // CodeBase is the full path of the executing assembly. Cutting at the last
-                // backslash leaves its folder, without a trailing backslash.
-                s = s.Substring(0, s.LastIndexOf(@"\"));
+                // The folder that holds the executing assembly, without a trailing backslash.
+                // CodeBase can be a file:/// URI with no backslash in it, so Location is used.
+                string s = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 return s;
             }
         }
@@ -341,10 +340,9 @@ namespace TimerStructs
                 IntPtr key = Registry.OpenKey(Registry.GetRootKey(Registry.HKey.HKEY_LOCAL_MACHINE), timerKeyPath);
                 if (key == IntPtr.Zero)
                     return true;
-                // This deletes a subkey with this name, not a value. A setting stored with
-                // SetSettingString or SetSettingInt is a value, so it is unaffected. The Settings
-                // key stays open if DeleteKey throws.
-                Registry.DeleteKey(key, settingName);
+                // A setting is a value of the Settings key, as SetSettingString and SetSettingInt
+                // store it. The Settings key stays open if DeleteValue throws.
+                Registry.DeleteValue(key, settingName);
                 Registry.CloseKey(key);
                 return true;
             }
@@ -1016,11 +1014,12 @@ namespace TimerStructs
         {
             int[] value = null;
             int nowHour = DateTime.Now.Hour;
-            // The range is exclusive at both ends. With startHour 8, endHour 12 and the current
-            // hour 9, the result is {10, 11, 12}, that is endHour - nowHour hours starting at the
-            // next hour. Outside the range, or exactly on startHour or endHour, it returns null,
-            // meaning no hours are left.
-            if (nowHour > startHour && nowHour < endHour)
+            // The hours after the current one up to endHour, while the current hour is from
+            // startHour up to before endHour. With startHour 8, endHour 12 and the current hour 8,
+            // the result is {9, 10, 11, 12}, that is endHour - nowHour hours starting at the next
+            // hour. Before startHour, or from endHour on, it returns null, meaning no hours are
+            // left.
+            if (nowHour >= startHour && nowHour < endHour)
             {
                 value = new int[endHour - nowHour];
                 for (int i = 0; i < value.Length; i++)

@@ -90,6 +90,16 @@ namespace MobileNative
             Save(doc);
         }
 
+        public static void DeleteValue(IntPtr key, string name)
+        {
+            XmlDocument doc = Load();
+            XmlElement element = FindValue(doc, key, name, false);
+            if (element == null)
+                return;
+            element.ParentNode.RemoveChild(element);
+            Save(doc);
+        }
+
         public static ArrayList GetSubKeyNames(IntPtr key)
         {
             string path = handles[key] as string;
