@@ -573,6 +573,7 @@ namespace TimerStructs
                     ts = runApp;
                     runApp.AppFileName = ReadString(key, "AppFileName", "");
                     runApp.Param = ReadString(key, "Param", "");
+                    runApp.IsRunAtBack = ReadBool(key, "IsRunAtBack", true);
                     break;
             }
             // A key name whose prefix matches none of the known timer class names leaves ts null.
@@ -898,6 +899,7 @@ namespace TimerStructs
                     RunApp runApp = ts as RunApp;
                     WriteString(key, "AppFileName", runApp.AppFileName);
                     WriteString(key, "Param", runApp.Param);
+                    WriteBool(key, "IsRunAtBack", runApp.IsRunAtBack);
                     break;
             }
 
@@ -1088,8 +1090,9 @@ namespace TimerStructs
                     if (TodayPluginCtrl.IsInstallPlugin("AddinTimer"))
                     {
                         // The plugin text and the notify-window message are refreshed whenever
-                        // isJudgeOnce is set, even if the timer was not retired.
-                        ScheduleTimerCtrl.ModifyPluginText(ReadSettings());
+                        // isJudgeOnce is set, even if the timer was not retired. ReadSettings gives
+                        // null once the last timer is deleted.
+                        ScheduleTimerCtrl.ModifyPluginText(ReadSettings() ?? new TimerStruct[0]);
                     }
                     //刷新TimerWindow列表（不一定存在的）
                     MessageProcessor.PostMessage("AddinTimer_NotifyWindow", 1025);
