@@ -3,6 +3,7 @@
 // entry: its time or event, the program, and the command line the program will be started with.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace MobileNative
@@ -25,7 +26,7 @@ namespace MobileNative
         /// </summary>
         public static void RunAppAtTime(string app, string[] args, DateTime time)
         {
-            Put(app, args, time == DateTime.MinValue ? null : time.ToString("yyyy-MM-dd HH:mm:ss"));
+            Put(app, args, time == DateTime.MinValue ? null : time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
         }
 
         /// <summary>
