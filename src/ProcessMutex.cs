@@ -31,13 +31,13 @@ public class ProcessMutex:IDisposable
 		int i = 0 ;
 		for ( ; ; )
 		{
-			// Between this check and the create another process can make the file too;
-			// FileMode.Create does not fail on an existing file.
+			// Another process can make the file between this check and the create;
+			// FileMode.CreateNew then fails, so only one of them holds the lock.
 			if( File.Exists( tempFileName ) == false )
 			{
 				try
 				{
-					using ( FileStream f = new FileStream( tempFileName , System.IO.FileMode.Create ) )
+					using ( FileStream f = new FileStream( tempFileName , System.IO.FileMode.CreateNew ) )
 					{
 					}
 					createSuccess = true ;

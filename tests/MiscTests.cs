@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -35,6 +36,31 @@ namespace TimerStructs.Tests
                 Assert.True(second.WaitOne(100));
             }
             Assert.False(File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TimerStructsTest.tmp")));
+        }
+
+        [Fact]
+        public void OnlyOneOfLocksTakenAtOnceHoldsIt()
+        {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+            for (int round = 0; round < 20; round++)
+            {
+                ProcessMutex[] locks = new ProcessMutex[8];
+                Thread[] threads = new Thread[locks.Length];
+                ManualResetEvent go = new ManualResetEvent(false);
+                int holders = 0;
+                for (int i = 0; i < locks.Length; i++)
+                {
+                    ProcessMutex mutex = locks[i] = new ProcessMutex("TimerStructsRace");
+                    threads[i] = new Thread(() => { go.WaitOne(); if (mutex.WaitOne(100)) Interlocked.Increment(ref holders); });
+                    threads[i].Start();
+                }
+                go.Set();
+                foreach (Thread thread in threads)
+                    thread.Join();
+                foreach (ProcessMutex mutex in locks)
+                    mutex.Dispose();
+                Assert.Equal(1, holders);
+            }
         }
 
         [Fact]
