@@ -493,9 +493,9 @@ namespace TimerStructs
             switch (t.Type)
             {
                 case TimerType.Week:
-                    // Looks at today and the six following days; the first enabled weekday whose
-                    // time is still ahead wins.
-                    for (int i = 0; i < 7; i++)
+                    // Looks at today and the seven following days, so today's weekday comes again
+                    // a week on; the first enabled weekday whose time is still ahead wins.
+                    for (int i = 0; i < 8; i++)
                     {
                         DateTime dt = new DateTime(DateTime.Now.AddDays(i).Year,
                             DateTime.Now.AddDays(i).Month, DateTime.Now.AddDays(i).Day,
@@ -543,10 +543,9 @@ namespace TimerStructs
                             DateTime.Now.Month, DateTime.Now.Day,
                             t.Hour, t.Min, 0).AddDays(i);
                         TimeSpan ts = dt - firstDT;
-                        // A start date that is still in the future ends the search without a
-                        // result, so nothing is added to the plugin text.
+                        // A day before the start date is skipped.
                         if (ts.TotalDays < 0)
-                            return;
+                            continue;
                         // The same whole-day modulo rule as ScheduleTimer: a day fires only when
                         // its distance from the start date is a multiple of Interval + 1.
                         if (ts.TotalDays % (t.Interval + 1) == 0)
