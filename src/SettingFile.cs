@@ -195,14 +195,14 @@ namespace TimerStructs
         internal static void WriteStrings(IntPtr key, string propertyName, string[] strs, char separator)
         {
             string pstrs = "";
-            foreach (string s in strs)
+            foreach (string s in strs ?? new string[0])
             {
                 // Every element gets a separator and the last one is trimmed off below, so
-                // {"a","b"} with ';' becomes "a;b". An empty array makes Substring(0, -1) throw,
-                // and a null array throws in the foreach.
+                // {"a","b"} with ';' becomes "a;b". A null or empty array is stored as an empty
+                // string, which ReadStrings gives back as null.
                 pstrs += s + separator;
             }
-            Registry.SetValue(key, propertyName, pstrs.Substring(0, pstrs.Length - 1));
+            Registry.SetValue(key, propertyName, pstrs.Length == 0 ? "" : pstrs.Substring(0, pstrs.Length - 1));
         }
         /// <summary>
         /// 写入字符串
@@ -876,8 +876,6 @@ namespace TimerStructs
                     break;
                 case "SMS":
                     SMS sms = ts as SMS;
-                    // An SMS with a null or empty Phones array throws in WriteStrings. At that
-                    // point the subkey has already been created.
                     WriteStrings(key, "Phones", sms.Phones, ';');
                     WriteString(key, "Message", sms.Message);
                     WriteBool(key, "IsRequireReturn", sms.IsRequireReturn);
