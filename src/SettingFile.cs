@@ -403,13 +403,16 @@ namespace TimerStructs
         /// 创建一个新的Identity
         /// </summary>
         /// <returns></returns>
+        private static long lastTimerIdentity = 0;
         private static string CreateTimerIdentity()
         {
             // The identity is the first 11 digits of DateTime.Now.Ticks. With ticks at 18 digits,
             // the 11-digit prefix changes about every 10^7 ticks, which is roughly once a second.
-            // Two timers added within the same second therefore get the same identity and the same
-            // key name, and the second one overwrites the first.
-            return DateTime.Now.Ticks.ToString().Substring(0,11);
+            // A timer added within the same second as the last one takes the next number up, so
+            // that it gets a key name of its own.
+            long identity = long.Parse(DateTime.Now.Ticks.ToString().Substring(0,11));
+            lastTimerIdentity = Math.Max(identity, lastTimerIdentity + 1);
+            return lastTimerIdentity.ToString();
         }
 
         /// <summary>
