@@ -318,13 +318,13 @@ namespace TimerStructs
             // scheduled for the hour in progress. E.g. at 14:20 with range 9..18 the result is
             // 15..18.
             int nextHour = System.DateTime.Now.Hour + 1;
-            // Returns null when the range is already over for today; callers treat null and an
-            // empty array alike.
+            // Returns null when the range is already over for today, or starts after its end;
+            // callers treat null and an empty array alike.
             if (nextHour > endHour)
                 return null;
             startHour = Math.Max(nextHour, startHour);
             int length = endHour - startHour + 1;
-            if (length == 0)
+            if (length <= 0)
                 return null;
             result = new int[length];
             for (int i = 0; i < result.Length; i++)

@@ -107,6 +107,12 @@ namespace TimerStructs.Tests
             Assert.Equal(23 - hour, Device.QueueLength());
             for (int h = hour + 1; h <= 23; h++)
                 Assert.Equal(Device.Stamp(DateTime.Today.AddHours(h)), Device.Queued("FMShell.exe", "1", "HourRing", h.ToString()));
+
+            chime.Identity = "2";
+            chime.Hour = 23;
+            chime.EndHour = 21;
+            ScheduleTimerCtrl.ScheduleTimer(chime, true);
+            Assert.Equal(23 - hour, Device.QueueLength());
         }
 
         [Fact]
