@@ -399,11 +399,11 @@ namespace TimerStructs
             return timerKeyName.Substring(timerKeyName.IndexOf(@"-") + 1);
         }
 
+        private static long lastTimerIdentity = 0;
         /// <summary>
         /// 创建一个新的Identity
         /// </summary>
         /// <returns></returns>
-        private static long lastTimerIdentity = 0;
         private static string CreateTimerIdentity()
         {
             // The identity is the first 11 digits of DateTime.Now.Ticks. With ticks at 18 digits,
