@@ -4,11 +4,7 @@ using System.Collections;
 using System;
 using System.Reflection;
 using MobileNative;
-using System;
 using System.Xml;
-using System.Text;
-using System.IO;
-using System.Collections;
 
 namespace TimerStructs
 {
