@@ -29,8 +29,8 @@ namespace TimerStructs
             // trimming, gives an empty string; otherwise the first argument is the identity.
             if (args == null || args.Length <3)
                 return "";
-            string obj = args[args.Length - 1];
-            if ( obj.Trim() != "AppRunAtTime")
+            string lastArg = args[args.Length - 1];
+            if ( lastArg.Trim() != "AppRunAtTime")
             {
                 return "";
             }

@@ -21,14 +21,14 @@ namespace TimerStructs
         /// </summary>
         public override TimerStruct Clone()
         {
-            HourRing bts = new HourRing();
-            SetTimerProperties(bts);
-            bts.EndHour = EndHour;
-            bts.EndMin = EndMin;
-            bts.IsFixFile = IsFixFile;
-            bts.RingPath = RingPath;
-            bts.RingFile = RingFile;
-            return bts;
+            HourRing hourRing = new HourRing();
+            SetTimerProperties(hourRing);
+            hourRing.EndHour = EndHour;
+            hourRing.EndMin = EndMin;
+            hourRing.IsFixFile = IsFixFile;
+            hourRing.RingPath = RingPath;
+            hourRing.RingFile = RingFile;
+            return hourRing;
         }
     }
 }

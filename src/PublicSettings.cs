@@ -255,19 +255,19 @@ namespace TimerStructs
             {
                 return false;
             }
-            if (!GetIntFormVersionStr(tempArray[0], out i1))
+            if (!GetIntFromVersionStr(tempArray[0], out i1))
             {
                 return false;
             }
-            if (!GetIntFormVersionStr(tempArray[1], out i2))
+            if (!GetIntFromVersionStr(tempArray[1], out i2))
             {
                 return false;
             }
-            if (!GetIntFormVersionStr(tempArray[2], out i3))
+            if (!GetIntFromVersionStr(tempArray[2], out i3))
             {
                 return false;
             }
-            if (!GetIntFormVersionStr(tempArray[3], out i4))
+            if (!GetIntFromVersionStr(tempArray[3], out i4))
             {
                 return false;
             }
@@ -279,7 +279,7 @@ namespace TimerStructs
         /// Returns false for empty, non-numeric or out-of-range text. Int32.Parse also accepts a
         /// sign and surrounding whitespace, so " -1" parses.
         /// </summary>
-        private static bool GetIntFormVersionStr(string verStr, out Int32 i)
+        private static bool GetIntFromVersionStr(string verStr, out Int32 i)
         {
             i = 0;
             try

@@ -532,11 +532,11 @@ namespace TimerStructs
                     alarm.MaxMin = ReadInt(key, "MaxMin", 5);
                     break;
                 case "FlightMode":
-                    FlightMode fightMode = new FlightMode();
-                    ts = fightMode;
-                    fightMode.TurnState = ReadBool(key, "TurnState", true);
-                    fightMode.IsWaitingForm = ReadBool(key, "IsWaitingForm", true);
-                    fightMode.WaitingSec = ReadInt(key, "WaitingSec", 8);
+                    FlightMode flightMode = new FlightMode();
+                    ts = flightMode;
+                    flightMode.TurnState = ReadBool(key, "TurnState", true);
+                    flightMode.IsWaitingForm = ReadBool(key, "IsWaitingForm", true);
+                    flightMode.WaitingSec = ReadInt(key, "WaitingSec", 8);
                     break;
                 case "BlueTooth":
                     BlueTooth bluetooth = new BlueTooth();
@@ -675,10 +675,10 @@ namespace TimerStructs
         /// </summary>
         public static void UpgradeTimer(TimerStruct[] tss)
         {
-            String verion = PublicSettings.Instance.TimerVersion;
+            String version = PublicSettings.Instance.TimerVersion;
 
             //升级用作防止误报的进程名
-            if (PublicSettings.CompareVersion(verion, "2.0.3.0") == -1)
+            if (PublicSettings.CompareVersion(version, "2.0.3.0") == -1)
             {
                 MyNotify.RemoveNotificationsByApplicationName(new string[]{
                     "FMShell.exe", "FMCtrl.exe","AlmCtrl.exe"});
@@ -704,7 +704,7 @@ namespace TimerStructs
             // The upgrade path runs only when the stored version is lower than 1.5.6.0. Each timer
             // in tss is moved from its Hour:Min key to a Style-Identity key and rescheduled. tss
             // must not be null here.
-            if (PublicSettings.CompareVersion(verion, "1.5.6.0") == -1)
+            if (PublicSettings.CompareVersion(version, "1.5.6.0") == -1)
             {
                 String timerKeyPath = @"Software\ValdaNix\AddinTimer\Timers";
                 IntPtr rootKey = Registry.OpenKey(Registry.GetRootKey(Registry.HKey.HKEY_LOCAL_MACHINE), timerKeyPath);

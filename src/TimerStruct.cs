@@ -79,12 +79,12 @@ namespace TimerStructs
 
 		public override TimerStruct Clone()
 		{
-			RunApp sms = new RunApp();
-			SetTimerProperties( sms );
-			sms.AppFileName = AppFileName;
-			sms.Param = Param;
-			sms.IsRunAtBack = IsRunAtBack;
-			return sms;
+			RunApp runApp = new RunApp();
+			SetTimerProperties( runApp );
+			runApp.AppFileName = AppFileName;
+			runApp.Param = Param;
+			runApp.IsRunAtBack = IsRunAtBack;
+			return runApp;
 		}
 	}
 	public class SMS : TimerStruct
