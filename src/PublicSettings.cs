@@ -9,7 +9,7 @@ namespace TimerStructs
         /// <summary>
         /// Filled on first read of Instance and shared after that.
         /// </summary>
-        private static PublicSettings obj = null;
+        private static PublicSettings instance = null;
 
         /// <summary>
         /// Loads from the registry only once. If the key cannot be opened, the field initializers
@@ -19,52 +19,52 @@ namespace TimerStructs
         {
             get
             {
-                if (obj == null)
+                if (instance == null)
                 {
-                    obj = new PublicSettings();
+                    instance = new PublicSettings();
                     string tempKey = @"Software\ValdaNix\AddinTimer\Settings";
                     IntPtr key = MobileNative.Registry.OpenKey(MobileNative.Registry.GetRootKey(MobileNative.Registry.HKey.HKEY_CURRENT_USER), tempKey);
                     if (key != IntPtr.Zero)
                     {
-                        obj.IsPluginAlarm = SettingFile.ReadBool(key, "PluginAlarm", true);
-                        obj.IsPluginFly = SettingFile.ReadBool(key, "PluginFly", true);
-                        obj.IsPluginBT = SettingFile.ReadBool(key, "PluginBT", true);
-                        obj.ISPluginSMS = SettingFile.ReadBool(key, "PluginSMS", true);
-                        obj.ISPluginRunApp = SettingFile.ReadBool(key, "PluginRunApp", true);
-                        obj.ISPluginReset = SettingFile.ReadBool(key, "PluginReset", true);
-                        obj.ISPluginHourRing = SettingFile.ReadBool(key, "PluginHourRing", true);
+                        instance.IsPluginAlarm = SettingFile.ReadBool(key, "PluginAlarm", true);
+                        instance.IsPluginFly = SettingFile.ReadBool(key, "PluginFly", true);
+                        instance.IsPluginBT = SettingFile.ReadBool(key, "PluginBT", true);
+                        instance.ISPluginSMS = SettingFile.ReadBool(key, "PluginSMS", true);
+                        instance.ISPluginRunApp = SettingFile.ReadBool(key, "PluginRunApp", true);
+                        instance.ISPluginReset = SettingFile.ReadBool(key, "PluginReset", true);
+                        instance.ISPluginHourRing = SettingFile.ReadBool(key, "PluginHourRing", true);
 
                         // Each read passes a default that is used when the value is missing under
                         // an existing key.
-                        obj.PluginTimerNumOfLine = SettingFile.ReadPureInt(key, "PluginTimerNumOfLine", 1);
-                        obj.PluginType = SettingFile.ReadPureInt(key, "PluginType", 0);
-                        obj.PluginClickType = SettingFile.ReadPureInt(key, "PluginClickType", 0);
-                        obj.PluginSortByTime = SettingFile.ReadBool(key, "PluginSortByTime", false);
-                        obj.PluginTextMode = SettingFile.ReadString(key, "PluginTextMode", "[%Title%] %DateS% %Time%");
-                        obj.PluginIconColorType = SettingFile.ReadPureInt(key, "PluginIconColorType", 0);
+                        instance.PluginTimerNumOfLine = SettingFile.ReadPureInt(key, "PluginTimerNumOfLine", 1);
+                        instance.PluginType = SettingFile.ReadPureInt(key, "PluginType", 0);
+                        instance.PluginClickType = SettingFile.ReadPureInt(key, "PluginClickType", 0);
+                        instance.PluginSortByTime = SettingFile.ReadBool(key, "PluginSortByTime", false);
+                        instance.PluginTextMode = SettingFile.ReadString(key, "PluginTextMode", "[%Title%] %DateS% %Time%");
+                        instance.PluginIconColorType = SettingFile.ReadPureInt(key, "PluginIconColorType", 0);
                         Int32 iR = SettingFile.ReadPureInt(key, "PluginIconCustomColorR", 0);
                         Int32 iG = SettingFile.ReadPureInt(key, "PluginIconCustomColorG", 0);
                         Int32 iB = SettingFile.ReadPureInt(key, "PluginIconCustomColorB", 0);
                         // Color.FromArgb throws ArgumentException if a stored channel is outside
                         // 0–255. Alpha is not stored, so the colour always reloads as opaque.
-                        obj.PluginIconCustomColor = Color.FromArgb(iR, iG, iB);
-                        obj.PluginDisplayAppIcon = SettingFile.ReadPureInt(key, "PluginDisplayAppIcon", 1);
+                        instance.PluginIconCustomColor = Color.FromArgb(iR, iG, iB);
+                        instance.PluginDisplayAppIcon = SettingFile.ReadPureInt(key, "PluginDisplayAppIcon", 1);
 
-                        obj.TimerVersion = SettingFile.ReadString(key, "TimerVersion", "1.0.0.1");
-                        obj.IsDirectDeleteOnceTimer = SettingFile.ReadBool(key, "IsDirectDeleteOnceTimer", false);
-                        obj.IsStartWelcome = SettingFile.ReadBool(key, "IsStartWelcome", true);
-                        obj.IsNoPowerOnWhenExeTimer = SettingFile.ReadBool(key, "IsNoPowerOnWhenExeTimer", true);
+                        instance.TimerVersion = SettingFile.ReadString(key, "TimerVersion", "1.0.0.1");
+                        instance.IsDirectDeleteOnceTimer = SettingFile.ReadBool(key, "IsDirectDeleteOnceTimer", false);
+                        instance.IsStartWelcome = SettingFile.ReadBool(key, "IsStartWelcome", true);
+                        instance.IsNoPowerOnWhenExeTimer = SettingFile.ReadBool(key, "IsNoPowerOnWhenExeTimer", true);
 
-                        obj.VibrateNum = SettingFile.ReadPureInt(key, "VibrateNum", 1);
+                        instance.VibrateNum = SettingFile.ReadPureInt(key, "VibrateNum", 1);
 
-                        obj.LedNum = SettingFile.ReadPureInt(key, "LedNum", 0);
+                        instance.LedNum = SettingFile.ReadPureInt(key, "LedNum", 0);
 
                         // The key is closed only after every value has been read, because all
                         // reads go through the same handle.
                         MobileNative.Registry.CloseKey(key);
                     }
                 }
-                return obj;
+                return instance;
             }
         }
         /// <summary>
@@ -82,33 +82,33 @@ namespace TimerStructs
                 key = MobileNative.Registry.CreateKey(MobileNative.Registry.GetRootKey(MobileNative.Registry.HKey.HKEY_CURRENT_USER), tempKey);
             }
             // Writes the values held in the shared instance, not in this object.
-            SettingFile.WriteBool(key, "PluginAlarm", obj.IsPluginAlarm);
-            SettingFile.WriteBool(key, "PluginFly", obj.IsPluginFly);
-            SettingFile.WriteBool(key, "PluginBT", obj.IsPluginBT);
-            SettingFile.WriteBool(key, "PluginSMS", obj.ISPluginSMS);
-            SettingFile.WriteBool(key, "PluginRunApp", obj.ISPluginRunApp);
-            SettingFile.WriteBool(key, "PluginReset", obj.ISPluginReset);
-            SettingFile.WriteBool(key, "PluginHourRing", obj.ISPluginHourRing);
-            SettingFile.WritePureInt(key, "PluginTimerNumOfLine", obj.PluginTimerNumOfLine);
-            SettingFile.WritePureInt(key, "PluginType", obj.PluginType);
-            SettingFile.WritePureInt(key, "PluginClickType", obj.PluginClickType);
-            SettingFile.WriteBool(key, "PluginSortByTime", obj.PluginSortByTime);
-            SettingFile.WriteString(key, "PluginTextMode", obj.PluginTextMode);
-            SettingFile.WritePureInt(key, "PluginIconColorType", obj.PluginIconColorType);
+            SettingFile.WriteBool(key, "PluginAlarm", instance.IsPluginAlarm);
+            SettingFile.WriteBool(key, "PluginFly", instance.IsPluginFly);
+            SettingFile.WriteBool(key, "PluginBT", instance.IsPluginBT);
+            SettingFile.WriteBool(key, "PluginSMS", instance.ISPluginSMS);
+            SettingFile.WriteBool(key, "PluginRunApp", instance.ISPluginRunApp);
+            SettingFile.WriteBool(key, "PluginReset", instance.ISPluginReset);
+            SettingFile.WriteBool(key, "PluginHourRing", instance.ISPluginHourRing);
+            SettingFile.WritePureInt(key, "PluginTimerNumOfLine", instance.PluginTimerNumOfLine);
+            SettingFile.WritePureInt(key, "PluginType", instance.PluginType);
+            SettingFile.WritePureInt(key, "PluginClickType", instance.PluginClickType);
+            SettingFile.WriteBool(key, "PluginSortByTime", instance.PluginSortByTime);
+            SettingFile.WriteString(key, "PluginTextMode", instance.PluginTextMode);
+            SettingFile.WritePureInt(key, "PluginIconColorType", instance.PluginIconColorType);
             // The colour is split into three integer values so that Instance can rebuild it. Alpha
             // is dropped.
-            SettingFile.WritePureInt(key, "PluginIconCustomColorR", obj.PluginIconCustomColor.R);
-            SettingFile.WritePureInt(key, "PluginIconCustomColorG", obj.PluginIconCustomColor.G);
-            SettingFile.WritePureInt(key, "PluginIconCustomColorB", obj.PluginIconCustomColor.B);
-            SettingFile.WritePureInt(key, "PluginDisplayAppIcon", obj.PluginDisplayAppIcon);
-            SettingFile.WriteString(key, "TimerVersion", obj.TimerVersion.ToString());
-            SettingFile.WriteBool(key, "IsDirectDeleteOnceTimer", obj.IsDirectDeleteOnceTimer);
-            SettingFile.WriteBool(key, "IsStartWelcome", obj.IsStartWelcome);
-            SettingFile.WriteBool(key, "IsNoPowerOnWhenExeTimer", obj.IsNoPowerOnWhenExeTimer);
+            SettingFile.WritePureInt(key, "PluginIconCustomColorR", instance.PluginIconCustomColor.R);
+            SettingFile.WritePureInt(key, "PluginIconCustomColorG", instance.PluginIconCustomColor.G);
+            SettingFile.WritePureInt(key, "PluginIconCustomColorB", instance.PluginIconCustomColor.B);
+            SettingFile.WritePureInt(key, "PluginDisplayAppIcon", instance.PluginDisplayAppIcon);
+            SettingFile.WriteString(key, "TimerVersion", instance.TimerVersion.ToString());
+            SettingFile.WriteBool(key, "IsDirectDeleteOnceTimer", instance.IsDirectDeleteOnceTimer);
+            SettingFile.WriteBool(key, "IsStartWelcome", instance.IsStartWelcome);
+            SettingFile.WriteBool(key, "IsNoPowerOnWhenExeTimer", instance.IsNoPowerOnWhenExeTimer);
 
-            SettingFile.WritePureInt(key, "VibrateNum", obj.VibrateNum);
+            SettingFile.WritePureInt(key, "VibrateNum", instance.VibrateNum);
 
-            SettingFile.WritePureInt(key, "LedNum", obj.LedNum);
+            SettingFile.WritePureInt(key, "LedNum", instance.LedNum);
 
             // The handle is released after the last write.
             MobileNative.Registry.CloseKey(key);
@@ -179,14 +179,14 @@ namespace TimerStructs
             }
 
 
-            Int32 temp_1_1 = 0, temp_1_2 = 0, temp_1_3 = 0, temp_1_4 = 0;
-            if (!GetVersionInt(v1, out temp_1_1, out temp_1_2, out temp_1_3, out temp_1_4))
+            Int32 major1 = 0, minor1 = 0, build1 = 0, revision1 = 0;
+            if (!GetVersionInt(v1, out major1, out minor1, out build1, out revision1))
             {
                 SettingFile.WriteLog("CompareVersion: " + v1 + " is invoid!");
                 return 0;
             }
-            Int32 temp_2_1 = 0, temp_2_2 = 0, temp_2_3 = 0, temp_2_4 = 0;
-            if (!GetVersionInt(v2, out temp_2_1, out temp_2_2, out temp_2_3, out temp_2_4))
+            Int32 major2 = 0, minor2 = 0, build2 = 0, revision2 = 0;
+            if (!GetVersionInt(v2, out major2, out minor2, out build2, out revision2))
             {
                 SettingFile.WriteLog("CompareVersion: " + v2 + " is invoid!");
                 return 0;
@@ -194,9 +194,9 @@ namespace TimerStructs
 
             // Parts are compared from most to least significant. The first part that differs
             // decides the result.
-            if (temp_1_1 != temp_2_1)
+            if (major1 != major2)
             {
-                if (temp_1_1 > temp_2_1)
+                if (major1 > major2)
                 {
                     return 1;
                 }
@@ -205,9 +205,9 @@ namespace TimerStructs
                     return -1;
                 }
             }
-            if (temp_1_2 != temp_2_2)
+            if (minor1 != minor2)
             {
-                if (temp_1_2 > temp_2_2)
+                if (minor1 > minor2)
                 {
                     return 1;
                 }
@@ -216,9 +216,9 @@ namespace TimerStructs
                     return -1;
                 }
             }
-            if (temp_1_3 != temp_2_3)
+            if (build1 != build2)
             {
-                if (temp_1_3 > temp_2_3)
+                if (build1 > build2)
                 {
                     return 1;
                 }
@@ -227,9 +227,9 @@ namespace TimerStructs
                     return -1;
                 }
             }
-            if (temp_1_4 != temp_2_4)
+            if (revision1 != revision2)
             {
-                if (temp_1_4 > temp_2_4)
+                if (revision1 > revision2)
                 {
                     return 1;
                 }

@@ -22,7 +22,7 @@ namespace TimerStructs.Tests
             DeleteKey(Registry.HKey.HKEY_LOCAL_MACHINE, @"Software\ValdaNix\AddinTimer", "Settings");
             DeleteKey(Registry.HKey.HKEY_CURRENT_USER, @"Software\ValdaNix\AddinTimer", "Settings");
             DeleteKey(Registry.HKey.HKEY_LOCAL_MACHINE, @"Software\Microsoft\Today\Items", ScheduleTimerCtrl.PluginName);
-            typeof(PublicSettings).GetField("obj", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(PublicSettings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             File.Delete(MyNotify.QueueFileName);
             Directory.CreateDirectory("/Windows");
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));

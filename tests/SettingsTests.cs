@@ -22,7 +22,7 @@ namespace TimerStructs.Tests
             PublicSettings.Instance.PluginIconCustomColor = Color.FromArgb(10, 20, 30);
 
             PublicSettings.Instance.WriteToRegistry();
-            typeof(PublicSettings).GetField("obj", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(PublicSettings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             Assert.Equal("2.1.0.0", PublicSettings.Instance.TimerVersion);
             Assert.Equal(1, PublicSettings.Instance.PluginType);
