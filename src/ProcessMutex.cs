@@ -15,8 +15,7 @@ public class ProcessMutex:IDisposable
 	private bool createSuccess = false ;
 	private string GetAppDataPath()
 	{
-		string apppath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-		return apppath;
+		return System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 	}
 	public ProcessMutex(string mutexName)
 	{			

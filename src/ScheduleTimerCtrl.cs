@@ -265,31 +265,31 @@ namespace TimerStructs
                 switch (type)
                 {
                     case "Alarm":
-                        c = (char)0x30;
+                        c = '0';
                         break;
                     case "FlightMode":
                         if (state)
-                            c = (char)0x31;
+                            c = '1';
                         else
-                            c = (char)0x32;
+                            c = '2';
                         break;
                     case "BlueTooth":
                         if (state)
-                            c = (char)0x33;
+                            c = '3';
                         else
-                            c = (char)0x34;
+                            c = '4';
                         break;
                     case "SMS":
-                        c = (char)0x35;
+                        c = '5';
                         break;
                     case "Reset":
-                        c = (char)0x36;
+                        c = '6';
                         break;
                     case "RunApp":
-                        c = (char)0x37;
+                        c = '7';
                         break;
                     case "HourRing":
-                        c = (char)0x38;
+                        c = '8';
                         break;
                 }
                 return c;
@@ -905,8 +905,7 @@ namespace TimerStructs
         /// </summary>
         public static string GetAppPath()
         {
-            string s = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            return s;
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
 
         #region Timer Settring

@@ -18,8 +18,7 @@ namespace TimerStructs
             {
                 // The folder that holds the executing assembly, without a trailing backslash.
                 // CodeBase can be a file:/// URI with no backslash in it, so Location is used.
-                string s = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                return s;
+                return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             }
         }
 
@@ -96,8 +95,7 @@ namespace TimerStructs
                 return null;
             // Empty parts are kept, so "a;;b" gives three entries. A stored empty string returns
             // null, not an empty array.
-            string[] strs = ((string)oStrs).Split(separator);
-            return strs;
+            return ((string)oStrs).Split(separator);
         }
         /// <summary>
         /// 取Int值（已经转换为Int，不返回object）
@@ -382,7 +380,7 @@ namespace TimerStructs
         /// <returns></returns>
         private static string GetTimerStyle(string timerKeyName)
         {
-            return timerKeyName.Substring(0, timerKeyName.IndexOf((@"-")));
+            return timerKeyName.Substring(0, timerKeyName.IndexOf(@"-"));
         }
 
         /// <summary>
@@ -498,8 +496,6 @@ namespace TimerStructs
             IntPtr key = Registry.OpenKey(rootKey, timerName);
             TimerStruct ts = null;
             //KeyName中取出类型
-            String style = timerName.Substring(0, timerName.IndexOf((@"-")));
-
             // The prefix before the first dash must equal the timer class name written by
             // GetTimerKeyName(TimerStruct). A name with no dash makes IndexOf return -1, and
             // Substring then throws.
@@ -995,7 +991,7 @@ namespace TimerStructs
             {
                 if (strs.Length != 0)
                 {
-                    days[i] = strs[i].Equals("True") ? true : false;
+                    days[i] = strs[i].Equals("True");
                 }
             }
         }
