@@ -685,7 +685,7 @@ namespace TimerStructs
                 //升级插入式插件（插件文件名启用随机版本号，因为以前插件文件总是被占用，无法删除）
                 try
                 {
-                    if (TodayPluginCtrl.IsInstallPlugin("AddinTimer"))
+                    if (TodayPluginCtrl.IsInstallPlugin(ScheduleTimerCtrl.PluginName))
                     {
                         ScheduleTimerCtrl.UninstallTimersPlugin();
                         ScheduleTimerCtrl.InstallTimerPlugin();
@@ -1080,7 +1080,7 @@ namespace TimerStructs
 
                     }
                     //修改Plugin文本
-                    if (TodayPluginCtrl.IsInstallPlugin("AddinTimer"))
+                    if (TodayPluginCtrl.IsInstallPlugin(ScheduleTimerCtrl.PluginName))
                     {
                         // The plugin text and the notify-window message are refreshed whenever
                         // isJudgeOnce is set, even if the timer was not retired. ReadSettings gives
@@ -1088,7 +1088,7 @@ namespace TimerStructs
                         ScheduleTimerCtrl.ModifyPluginText(ReadSettings() ?? new TimerStruct[0]);
                     }
                     //刷新TimerWindow列表（不一定存在的）
-                    MessageProcessor.PostMessage("AddinTimer_NotifyWindow", 1025);
+                    MessageProcessor.PostMessage("AddinTimer_NotifyWindow", ScheduleTimerCtrl.ADDINTIMER_UPDATE);
                 }
                 return ts;
         }
