@@ -611,107 +611,101 @@ namespace TimerStructs
         /// </summary>
         public static void ScheduleTimerV155(TimerStruct t, bool enable, ScheduleTimerCtrl.PluginTextCreator creator)
         {
-            
-
+            if (!t.State)
+                return;
+            switch (t.Type)
             {
-                
-
-                if (!t.State)
-                    return;
-                switch (t.Type)
-                {
-                    case TimerType.Week:
-                        if (!TimerTodayState(t.Days, DateTime.Now.DayOfWeek))
-                            return;
-                        break;
-                    case TimerType.Once:
-                        if (t.OnceDate.ToShortDateString() != DateTime.Now.ToShortDateString())
-                            return;
-                        break;
-                    case TimerType.Interval:
-                        TimeSpan ts = new DateTime(
-                            DateTime.Now.Year,
-                            DateTime.Now.Month,
-                            DateTime.Now.Day, 1, 1, 1
-                            )
-                            - new DateTime(t.IntervalStartDate.Year, t.IntervalStartDate.Month, t.IntervalStartDate.Day, 1, 1, 1);
-                        if (ts.TotalDays < 0)
-                            return;
-                        if (ts.TotalDays % (t.Interval + 1) != 0)
-                            return;
-                        break;
-                }
-                string exeName = t is Alarm ? "AlmCtrl.exe" : "FMCtrl.exe";
-                exeName = Path.Combine(GetAppPath(), exeName);
-
-                string[] strs = new string[4] { t.Hour.ToString(), t.Min.ToString(), t.GetType().Name, "temp" };
-                DateTime nextdt;
-
-                if (t is HourRing)
-                {
-                    HourRing hr = t as HourRing;
-                    int[] hours = GetHour(hr.Hour, hr.EndHour);
-                    if (hours == null || hours.Length == 0)
+                case TimerType.Week:
+                    if (!TimerTodayState(t.Days, DateTime.Now.DayOfWeek))
                         return;
-                    for (int i = 0; i < hours.Length; i++)
-                    {
-                        strs[3] = hours[i].ToString();
-                        DateTime dt = enable
-                            ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hours[i], 0, 0)
-                            : DateTime.MinValue;
-                        if (creator != null)
-                        {
-                            creator.AddSchedule(t, dt);
-                            continue;
-
-                        }
-                        try
-                        {
-                            MobileNative.MyNotify.RunAppAtTime(exeName, strs, dt);
-                        }
-                        catch { }
-                        SettingFile.WriteLog(strs[2] + " " + strs[3] + " " + dt.ToShortTimeString());
-                    }
-                    return;
-                }
-                else if (t.Type == TimerType.BackTime)
-                {
-                    nextdt = new DateTime(t.BTKStartDate.Year, t.BTKStartDate.Month,
-                                                    t.BTKStartDate.Day, t.Hour, t.Min, 0);
-                    if (DateTime.Now > nextdt.AddMinutes(t.BKTMin))
+                    break;
+                case TimerType.Once:
+                    if (t.OnceDate.ToShortDateString() != DateTime.Now.ToShortDateString())
                         return;
-                    strs[3] = "BTK";
-                    DateTime dt = enable
-                        ? new DateTime(t.BTKStartDate.Year, t.BTKStartDate.Month,
-                        t.BTKStartDate.Day, t.Hour, t.Min, 0).AddMinutes(t.BKTMin)
-                        : System.DateTime.MinValue;
-                    nextdt = dt;
-                }
-                else if (!t.State || t.Hour < DateTime.Now.Hour || (t.Hour == DateTime.Now.Hour && t.Min <= DateTime.Now.Minute))
-                {
-                    return;
-                }
-                else
-                {
-                    strs[3] = "temp";
-                    DateTime dt = enable
-                        ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, t.Hour, t.Min, 0)
-                        : System.DateTime.MinValue;
-                    nextdt = dt;
-                }
-                if (creator != null)
-                {
-                    creator.AddSchedule(t, nextdt);
-                    return;
-                }
-
-                try
-                {
-                    MobileNative.MyNotify.RunAppAtTime(exeName, strs, nextdt);
-                }
-                catch { }
-                SettingFile.WriteLog(strs[2] + " " + strs[3] + " " + nextdt.ToShortTimeString());
+                    break;
+                case TimerType.Interval:
+                    TimeSpan ts = new DateTime(
+                        DateTime.Now.Year,
+                        DateTime.Now.Month,
+                        DateTime.Now.Day, 1, 1, 1
+                        )
+                        - new DateTime(t.IntervalStartDate.Year, t.IntervalStartDate.Month, t.IntervalStartDate.Day, 1, 1, 1);
+                    if (ts.TotalDays < 0)
+                        return;
+                    if (ts.TotalDays % (t.Interval + 1) != 0)
+                        return;
+                    break;
             }
+            string exeName = t is Alarm ? "AlmCtrl.exe" : "FMCtrl.exe";
+            exeName = Path.Combine(GetAppPath(), exeName);
+
+            string[] strs = new string[4] { t.Hour.ToString(), t.Min.ToString(), t.GetType().Name, "temp" };
+            DateTime nextdt;
+
+            if (t is HourRing)
+            {
+                HourRing hr = t as HourRing;
+                int[] hours = GetHour(hr.Hour, hr.EndHour);
+                if (hours == null || hours.Length == 0)
+                    return;
+                for (int i = 0; i < hours.Length; i++)
+                {
+                    strs[3] = hours[i].ToString();
+                    DateTime dt = enable
+                        ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, hours[i], 0, 0)
+                        : DateTime.MinValue;
+                    if (creator != null)
+                    {
+                        creator.AddSchedule(t, dt);
+                        continue;
+
+                    }
+                    try
+                    {
+                        MobileNative.MyNotify.RunAppAtTime(exeName, strs, dt);
+                    }
+                    catch { }
+                    SettingFile.WriteLog(strs[2] + " " + strs[3] + " " + dt.ToShortTimeString());
+                }
+                return;
+            }
+            else if (t.Type == TimerType.BackTime)
+            {
+                nextdt = new DateTime(t.BTKStartDate.Year, t.BTKStartDate.Month,
+                                                t.BTKStartDate.Day, t.Hour, t.Min, 0);
+                if (DateTime.Now > nextdt.AddMinutes(t.BKTMin))
+                    return;
+                strs[3] = "BTK";
+                DateTime dt = enable
+                    ? new DateTime(t.BTKStartDate.Year, t.BTKStartDate.Month,
+                    t.BTKStartDate.Day, t.Hour, t.Min, 0).AddMinutes(t.BKTMin)
+                    : System.DateTime.MinValue;
+                nextdt = dt;
+            }
+            else if (!t.State || t.Hour < DateTime.Now.Hour || (t.Hour == DateTime.Now.Hour && t.Min <= DateTime.Now.Minute))
+            {
+                return;
+            }
+            else
+            {
+                strs[3] = "temp";
+                DateTime dt = enable
+                    ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, t.Hour, t.Min, 0)
+                    : System.DateTime.MinValue;
+                nextdt = dt;
+            }
+            if (creator != null)
+            {
+                creator.AddSchedule(t, nextdt);
+                return;
+            }
+
+            try
+            {
+                MobileNative.MyNotify.RunAppAtTime(exeName, strs, nextdt);
+            }
+            catch { }
+            SettingFile.WriteLog(strs[2] + " " + strs[3] + " " + nextdt.ToShortTimeString());
         }
 
         public static void ScheduleTodayTimer(TimerStruct[] ts, bool enable)
